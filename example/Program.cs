@@ -64,8 +64,8 @@ namespace Example
             Step("4. Tracker: the run ends", tracker, () => { run.Active = false; tracker.SetRun(run); });
 
             Step("5. Open the refine transfer window", refineBox, () => refineBox.Visible = true);
-            Step("5. Quote with the target empty", refineBox, () => { refineBox.SourceGrid.Grid[0].Link = scene.InventoryBox.Grid[1]; refineBox.TransferButton.OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)); });
-            Step("5. Quote with inventory slots 1 and 3 linked", refineBox, () => { refineBox.TargetGrid.Grid[0].Link = scene.InventoryBox.Grid[3]; refineBox.TransferButton.OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)); });
+            Step("5. Quote with the target empty", refineBox, () => { refineBox.SourceGrid.Grid[0].Link = scene.InventoryBox.Grid[1]; Click(refineBox, "Quote", 0); });
+            Step("5. Quote with inventory slots 1 and 3 linked", refineBox, () => { refineBox.TargetGrid.Grid[0].Link = scene.InventoryBox.Grid[3]; Click(refineBox, "Quote", 0); });
         }
 
         private static void Click(DXControl view, string text, int index)

@@ -170,7 +170,7 @@ namespace Tests
 
             _RefineBox.SourceGrid.Grid[0].Link = _Scene.InventoryBox.Grid[1];
             _RefineBox.TargetGrid.Grid[0].Link = _Scene.InventoryBox.Grid[3];
-            _RefineBox.TransferButton.OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            Click(_RefineBox, "Quote");
 
             NPCRefineTransferPreview packet = Assert.IsType<NPCRefineTransferPreview>(Assert.Single(CEnvir.SentPackets));
             Assert.Equal((1, GridType.Inventory, 1), (packet.Source.Count, packet.Source.GridType, packet.Source.Slot));
@@ -185,7 +185,7 @@ namespace Tests
         {
             _RefineBox.Visible = true;
             _RefineBox.SourceGrid.Grid[0].Link = _Scene.InventoryBox.Grid[1];
-            _RefineBox.TransferButton.OnMouseClick(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            Click(_RefineBox, "Quote");
 
             Assert.Empty(CEnvir.SentPackets);
             Assert.Equal(MessageType.Hint, Assert.Single(_Scene.Chat).Type);
