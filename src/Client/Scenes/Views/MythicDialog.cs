@@ -22,7 +22,7 @@ namespace Client.Scenes.Views
 
         #region Controls
         private readonly DXLabel _SystemLabel, _KeyLabel, _DungeonLabel, _TimerLabel, _ScalingLabel, _AffixLabel, _RewardLabel, _UpgradeLabel, _GroupLabel;
-        private readonly DXButton _PreviousButton, _NextButton, _PreviousDungeonButton, _NextDungeonButton, _StartButton, _AbandonButton;
+        private readonly DXButton _PreviousKeyButton, _NextKeyButton, _PreviousDungeonButton, _NextDungeonButton, _StartButton, _AbandonButton;
         #endregion
 
         private readonly List<int> _KeySlots = new List<int>();
@@ -46,16 +46,16 @@ namespace Client.Scenes.Views
             _UpgradeLabel = CreateLabel(12, 206, 385, Color.White);
             _GroupLabel = CreateLabel(12, 231, 385, Color.White);
 
-            _PreviousButton = CreateButton("<", 12, 35, 30);
-            _NextButton = CreateButton(">", 367, 35, 30);
+            _PreviousKeyButton = CreateButton("<", 12, 35, 30);
+            _NextKeyButton = CreateButton(">", 367, 35, 30);
             _PreviousDungeonButton = CreateButton("<", 12, 70, 30);
             _NextDungeonButton = CreateButton(">", 367, 70, 30);
 
             _StartButton = CreateButton("Start Mythic+", 12, 270, 160);
             _AbandonButton = CreateButton("Abandon Run", 237, 270, 160);
 
-            _PreviousButton.MouseClick += (o, e) => SelectKey(-1);
-            _NextButton.MouseClick += (o, e) => SelectKey(1);
+            _PreviousKeyButton.MouseClick += (o, e) => SelectKey(-1);
+            _NextKeyButton.MouseClick += (o, e) => SelectKey(1);
             _PreviousDungeonButton.MouseClick += (o, e) => SelectDungeon(-1);
             _NextDungeonButton.MouseClick += (o, e) => SelectDungeon(1);
 
@@ -141,8 +141,8 @@ namespace Client.Scenes.Views
             int groupSize = GameScene.Game?.GroupBox?.Members?.Count ?? 0;
             _GroupLabel.Text = $"Party: {Math.Max(1, groupSize)} player(s), maximum 5";
 
-            _PreviousButton.Enabled = _KeySlots.Count > 1 && !active;
-            _NextButton.Enabled = _KeySlots.Count > 1 && !active;
+            _PreviousKeyButton.Enabled = _KeySlots.Count > 1 && !active;
+            _NextKeyButton.Enabled = _KeySlots.Count > 1 && !active;
             _PreviousDungeonButton.Enabled = _Dungeons.Count > 1 && !active;
             _NextDungeonButton.Enabled = _Dungeons.Count > 1 && !active;
             _StartButton.Enabled = CEnvir.MythicEnabled && _KeySlots.Count > 0 && _Dungeons.Count > 0 && !active;
