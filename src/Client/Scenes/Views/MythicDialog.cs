@@ -166,7 +166,7 @@ namespace Client.Scenes.Views
 
         private DXLabel CreateLabel(int x, int y, int width, Color colour)
         {
-            DXLabel label = new DXLabel
+            return new DXLabel
             {
                 Parent = this,
                 Location = new Point(ClientArea.X + x, ClientArea.Y + y),
@@ -175,7 +175,6 @@ namespace Client.Scenes.Views
                 ForeColour = colour,
                 DrawFormat = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter
             };
-            return label;
         }
 
         private DXButton CreateButton(string text, int x, int y, int width)
