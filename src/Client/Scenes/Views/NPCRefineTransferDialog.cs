@@ -30,7 +30,7 @@ namespace Client.Scenes.Views
             TitleLabel.Text = "Transfer Weapon Refine";
             SetClientSize(new Size(300, 95));
 
-            DXLabel sourceFromLabel = new DXLabel
+            DXLabel sourceLabel = new DXLabel
             {
                 Text = "Refined source (consumed)",
                 Parent = this,
@@ -44,10 +44,10 @@ namespace Client.Scenes.Views
                 Parent = this,
                 GridType = GridType.RepairFrom,
                 Linked = true,
-                Location = new Point(sourceFromLabel.Location.X + 5, sourceFromLabel.Location.Y + sourceFromLabel.Size.Height + 5),
+                Location = new Point(sourceLabel.Location.X + 5, sourceLabel.Location.Y + sourceLabel.Size.Height + 5),
             };
 
-            DXLabel gridLabel = new DXLabel
+            DXLabel targetLabel = new DXLabel
             {
                 Text = "New target weapon",
                 Parent = this,
@@ -61,7 +61,7 @@ namespace Client.Scenes.Views
                 Parent = this,
                 GridType = GridType.RepairTo,
                 Linked = true,
-                Location = new Point(gridLabel.Location.X + 5, gridLabel.Location.Y + gridLabel.Size.Height + 5),
+                Location = new Point(targetLabel.Location.X + 5, targetLabel.Location.Y + targetLabel.Size.Height + 5),
             };
 
             TransferButton = new DXButton()
